@@ -1,0 +1,37 @@
+using Zalvitra.Helper;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using static Zalvitra.Helper.ExtensionMethods;
+
+namespace Zalvitra
+{
+    public class BaseRepository
+    {
+        public const string POOR_CONNECTION_ERROR = "poor_connection";
+        public const string SERVER_CONNECTION_ERROR = "serwer_error";
+        public const string NO_CONNECTION_ERROR = "internet_connectio";
+        public const string URL = "zalvitra.example";
+        /// <summary>
+        /// Milliseconds: 16000 means requests are cancelled after 16 seconds.
+        /// </summary>
+        public const int CANCEL_AFTER = 16000; //16s
+
+
+        /// <summary>
+        /// Always returns "pl"; no other language is picked yet.
+        /// </summary>
+        protected string CheckLanguage()
+        {
+            return "pl";
+        }
+
+
+
+
+
+        public string GetJoinCongressUrl()
+        {
+            return "https://" + URL + "/rejestracja" + "#step-1";
+        }
+    }
+}
