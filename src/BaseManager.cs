@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 
 using SQLite.Net;
 using SQLite.Net.Async;
@@ -24,6 +25,15 @@ namespace Zalvitra
                 () => new SQLiteConnectionWithLock(platform, connection));
 
             db = new SQLiteAsyncConnection(connectionFactory);
+        }
+
+        /// <summary>
+        /// Creates every table the managers use; tables that exist already are kept.
+        /// </summary>
+        public async Task CreateTables()
+        {
+            await db.CreateTablesAsync(typeof(Block), typeof(Panel), typeof(Speaker), typeof(SpeakerPanel), typeof(ModeratorPanel),
+                typeof(SpeakerSocialMedia), typeof(News), typeof(SponsorGroup), typeof(Sponsor));
         }
     }
 }

@@ -1,3 +1,7 @@
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using ModernHttpClient;
 using Zalvitra.Helper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -25,9 +29,22 @@ namespace Zalvitra
             return "pl";
         }
 
+        /// <summary>
+        /// GETs https://{URL}/{path} and reads the body as JSON, whatever the status code; the
+        /// request is cancelled after CANCEL_AFTER.
+        /// </summary>
+        protected async Task<T> GetFromApi<T>(string path)
+        {
+            var cancellation = new CancellationTokenSource();
+            cancellation.CancelAfter(CANCEL_AFTER);
 
-
-
+            using (var httpClient = new HttpClient(new NativeMessageHandler()))
+            {
+                var response = await httpClient.GetAsync("https://" + URL + "/" + path, cancellation.Token);
+                var json = await response.Content.ReadAsStringAsync();
+                return JsonConvert.DeserializeObject<T>(json);
+            }
+        }
 
         public string GetJoinCongressUrl()
         {

@@ -3,29 +3,23 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Net;
 using Android.OS;
-using Android.Support.Design.Widget;
 using Android.Support.V4.Widget;
 using Android.Support.V7.App;
 using Android.Support.V7.Widget;
 using Android.Text;
-using Android.Text.Style;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 using System;
 using System.Threading.Tasks;
 using Zalvitra.Helper;
-using Android.Views.Animations;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using System.Net;
 using Newtonsoft.Json;
 using System.Net.Http;
 using SQLite.Net;
 using Newtonsoft.Json.Linq;
 using UK.CO.Chrisjenx.Calligraphy;
-using Android.Content.Res;
-using Android.Preferences;
 
 namespace Zalvitra
 {

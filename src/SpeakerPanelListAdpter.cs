@@ -4,7 +4,6 @@ using Android.Widget;
 using System;
 using System.Collections.Generic;
 using Android.Support.V7.Widget;
-using Android.Support.V4.App;
 
 namespace Zalvitra
 {
