@@ -170,7 +170,7 @@ namespace SQLiteNetExtensions.Extensions
         /// <summary>Fills the item's relationship lists; recursive goes on into the children's lists.</summary>
         public static void GetChildren(this SQLiteConnectionWithLock connection, object item, bool recursive)
         {
-            var key = connection.Map(item.GetType()).PK.GetValue(item);
+            var key = connection.Map(item.GetType()).PK?.GetValue(item);
             foreach (var property in Relationships(item.GetType()))
             {
                 var childType = property.PropertyType.GetGenericArguments()[0];
