@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using DeviceStandIn;
@@ -33,6 +34,14 @@ namespace Zalvitra.Tests
 
         /// <summary>What the server printed.</summary>
         public ConcurrentQueue<string> Log { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>Whether the server prints the line within a few seconds.</summary>
+        public bool Logged(string line)
+        {
+            for (var i = 0; i < 50 && !Log.Contains(line); i++)
+                Thread.Sleep(50);
+            return Log.Contains(line);
+        }
 
         /// <summary>The app started on a new device with empty storage.</summary>
         public static Device Device(bool online = true)

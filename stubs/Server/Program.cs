@@ -9,6 +9,7 @@ using System.Text.Json.Nodes;
 var data = Path.GetFullPath(args[0]);
 var certificate = X509Certificate2.CreateFromPemFile(Path.Combine(args[1], "server.pem"), Path.Combine(args[1], "server.key"));
 var builder = WebApplication.CreateBuilder();
+builder.Logging.SetMinimumLevel(LogLevel.Warning);
 builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, 443, listen => listen.UseHttps(certificate)));
 var app = builder.Build();
 var questions = new ConcurrentDictionary<int, ConcurrentQueue<string>>();
