@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.Widget;
 using SQLite;
 using Xunit;
@@ -39,13 +40,13 @@ namespace Zalvitra.Tests
         }
 
         [Fact]
-        public void ProgrammeIsDownloadedOnceThenListedFromStorage()
+        public async Task ProgrammeIsDownloadedOnceThenListedFromStorage()
         {
             var device = Congress.Device();
             var screen = device.Command("tap programmeButton");
             Assert.Contains("blockTitle \"Gospodarka i finanse\"", screen);
             Assert.Contains("blockTitle \"Energia i klimat\"", screen);
-            Assert.Contains("Adamczyk", new SpeakerManager().GetSpeakers().Result.Select(s => s.Lastname));
+            Assert.Contains("Adamczyk", (await new SpeakerManager().GetSpeakers()).Select(s => s.Lastname));
 
             device.Command("up");
             device.Command("net off");

@@ -57,7 +57,7 @@ namespace Zalvitra.Tests
             await Assert.ThrowsAnyAsync<Exception>(() => blocks.GetSingleBlock(9));
             Assert.Empty(await blocks.GetPanels(9));
             Assert.Empty(await new PanelManager().GetPanelModerators(90));
-            Assert.Null(await new SpeakerManager().GetSpeakers().ContinueWith(t => t.Result.FirstOrDefault(s => s.Id == 9)));
+            Assert.DoesNotContain(9, (await new SpeakerManager().GetSpeakers()).Select(s => s.Id));
         }
 
         [Fact]

@@ -70,6 +70,9 @@ namespace DeviceStandIn
         {
             var words = line.Trim().Split(' ', 3);
             string Word(int i) => words.Length > i ? words[i] : "";
+            // A dialog is modal: the screen under it takes no input until it is answered.
+            if (Dialogs.Count > 0 && new[] { "tap", "item", "type", "pick", "menu", "up", "pull" }.Contains(words[0]))
+                return "a dialog is open: answer it first\n" + Screen();
             switch (words[0])
             {
                 case "tap": return Do(() => Find<View>(Word(1)).PerformClick());
