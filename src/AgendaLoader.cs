@@ -68,7 +68,7 @@ namespace Zalvitra
             else
             {
                 System.Uri urlx = new System.Uri("https://event-files.example/pliki/agenda.pdf");
-                HttpClient clientx = new HttpClient(new NativeMessageHandler());
+                using HttpClient clientx = new HttpClient(new NativeMessageHandler());
                 clientx.BaseAddress = urlx;
 
                 byte[] fileBytes = new byte[] { };
@@ -115,10 +115,12 @@ namespace Zalvitra
             var fileName = "agenda.pdf";
             var localPath = System.IO.Path.Combine(sdCard, directoryPath, fileName);
 
-            // Deleting first makes Load fall through to the download branch, so an offline refresh
-            // leaves no cached copy and shows the connection dialog.
+            // Deleting first makes Load fall through to the download branch. The cached copy is
+            // kept aside until a new file has been written.
+            var keptPath = localPath + ".old";
             if (File.Exists(localPath))
             {
+                File.Copy(localPath, keptPath, true);
                 Java.IO.File file = new Java.IO.File(localPath);
                 file.Delete();
             }
@@ -133,9 +135,16 @@ namespace Zalvitra
                 return;
             }
 
-            // Load shows its own dialogs and returns normally on the errors it handles, so this
-            // toast appears even when nothing was opened; only uncaught exceptions reach the catch
-            // above.
+            // Load shows its own dialogs and returns normally on the errors it handles. When it
+            // wrote no new file, the cached copy is put back and no success toast is shown.
+            if (!File.Exists(localPath))
+            {
+                if (File.Exists(keptPath))
+                    File.Move(keptPath, localPath);
+                return;
+            }
+
+            File.Delete(keptPath);
             Android.Widget.Toast.MakeText(context, "Plik Agendy został odświeżony.", ToastLength.Short).Show();
         }
 

@@ -114,8 +114,10 @@ namespace Zalvitra
                 }
                 catch (Exception)
                 {
-                    // Returning here skips hiding the progress layout at the end of the method.
+                    // Returning here skips the end of the method, so the progress layout is hidden
+                    // first.
                     this.ShowAlert("Proszę spróbować później, wystąpił błąd połączenia.", "Błąd Połączenia");
+                    this.progressLayout.Visibility = ViewStates.Gone;
                     return;
                 }
 
@@ -142,9 +144,10 @@ namespace Zalvitra
                 spinner.Adapter = adapter;
                 this.questionField.TextChanged += this.QuestionField_TextChanged;
                 // The button starts inactive. QuestionField_TextChanged activates it once the
-                // question is longer than two characters.
-                this.sendQuestionButton.Clickable = false;
+                // question is longer than two characters. Attaching the click handler makes the
+                // button clickable, so it is turned inactive after that.
                 this.sendQuestionButton.Click += this.SendButton_Click;
+                this.sendQuestionButton.Clickable = false;
 
                 RelativeLayout askQuestionLayout = this.FindViewById<RelativeLayout>(Resource.Id.askQuestionLayout);
                 // The form stays hidden until the panels are loaded and every handler is attached.

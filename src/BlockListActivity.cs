@@ -229,8 +229,8 @@ namespace Zalvitra
         }
 
         /// <summary>
-        /// Swipe refresh keeps the current list on failure: errors are swallowed and the old blocks
-        /// stay visible.
+        /// Swipe refresh swallows errors: the list shows the blocks the adapter holds, the old ones
+        /// when the download fails and the new ones when only the speakers fail.
         /// </summary>
         private async void RefreshLayout_Refresh(object sender, EventArgs e)
         {
@@ -248,7 +248,7 @@ namespace Zalvitra
 
 
                     // The error views are hidden only when the refresh brings at least one block;
-                    // an empty reply leaves the screen as it was.
+                    // an empty reply leaves them as they were.
                     if (adapter.Blocks.Count > 0)
                     {
                         RunOnUiThread(() =>
@@ -274,6 +274,9 @@ namespace Zalvitra
 
                 }
 
+                // The adapter's blocks may have been replaced even when the reply was empty or the
+                // speakers failed, so the rows are redrawn from them.
+                adapter.NotifyDataSetChanged();
             }
             else
             {   //if There is not internet conection and we cannot load data show error message

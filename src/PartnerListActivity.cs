@@ -189,12 +189,12 @@ namespace Zalvitra
                 title.SetTextSize(ComplexUnitType.Sp, 24);
                 this.partnersLogoContainer.AddView(title);
 
-                // Cell sizes come from the progress layout's current width. For example, at width
-                // 1080: fullWidth 1020, main cell height 940, half width 510, half cell height
-                // 480.
-                var fullWidth = (this.progressLayout.Width)- 60;
+                // Cell sizes come from the screen width, which is known before the first layout
+                // pass measures the views. For example, at width 1080: fullWidth 1020, main cell
+                // height 940, half width 510, half cell height 480.
+                var fullWidth = (this.Resources.DisplayMetrics.WidthPixels)- 60;
                 var mainCellHeight = fullWidth - 80;
-                var halfWidth = ((this.progressLayout.Width)- 60) / 2;
+                var halfWidth = ((this.Resources.DisplayMetrics.WidthPixels)- 60) / 2;
                 var halfHeight = halfWidth - 30;
 
                 var grid = new GridView(this);

@@ -72,12 +72,18 @@ namespace Zalvitra
                 Image = (ImageViewAsync)convertView;
             }
 
-          // A sponsor with no ImagePath leaves the cell's current image in place.
+          // A sponsor with no ImagePath gets the placeholder, so a recycled cell drops the logo
+          // of the sponsor it showed before.
           if (this.sponsors[position].ImagePath != null)
           {
               // The load retries up to 3 times, 200 ms apart. The scale type switches from Center,
               // used for the placeholder, to FitCenter only after the logo loads.
               ImageService.Instance.LoadUrl(this.sponsors[position].ImagePath).Retry(3, 200).Success(() => { Image.SetScaleType(ImageView.ScaleType.FitCenter); }).Into(Image);
+          }
+          else
+          {
+              Image.SetScaleType(ImageView.ScaleType.Center);
+              Image.SetImageResource(Resource.Drawable.holder);
           }
 
             return Image;

@@ -79,6 +79,9 @@ namespace Zalvitra.Tests
                 Assert.Contains("\"Energia jutra\"", screen);
                 Assert.DoesNotContain("refreshing", screen);
             });
+            // The rows follow the downloaded blocks when the speakers fail and when none come back.
+            congress.Serving("speakers.json", "{", () => Assert.Contains("\"Energia i klimat\"", device.Command("pull refreshLayout")));
+            congress.Serving("blocks.json", "[]", () => Assert.DoesNotContain("blockTitle", device.Command("pull refreshLayout")));
         }
 
         [Fact]
@@ -130,6 +133,12 @@ namespace Zalvitra.Tests
             device.Command("menu action_refresh_agenda");
             screen = device.Command("answer Tak");
             Assert.Contains("toast: \"Plik Agendy został odświeżony.\"", screen);
+            Assert.True(File.Exists(local));
+
+            device.Command("menu action_refresh_agenda");
+            congress.Down(() => screen = device.Command("answer Tak"));
+            Assert.Contains("dialog: \"Błąd\" \"Aktualnie nie można pobrać dokumentu Agendy.\"", screen);
+            Assert.DoesNotContain("toast", screen);
             Assert.True(File.Exists(local));
         }
 

@@ -23,6 +23,7 @@ namespace Zalvitra.Tests
             var screen = device.Command("tap askQuestionButton");
             foreach (var title in new[] { "Rynek pracy 2030", "Przyszłość bankowości", "Transformacja energetyczna" })
                 Assert.Contains($"TextView \"{title}\"", screen);
+            Assert.DoesNotContain("dialog", device.Command("tap sendQuestionButton"));
 
             device.Command("type QuestionField abc");
             Assert.Contains(Inactive, device.Command("type QuestionField ab"));
@@ -81,6 +82,7 @@ namespace Zalvitra.Tests
                 screen = device.Command("tap partnersButton");
                 Assert.Contains("TextView \"Partner Główny\"", screen);
                 Assert.Contains("TextView \"Partnerzy\"", screen);
+                Assert.Contains("GridView columns=1 height=955", screen);
                 Assert.Equal(4, Regex.Matches(screen, @"ImageViewAsync \[holder\] Center").Count);
             });
         }

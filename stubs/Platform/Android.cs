@@ -123,6 +123,7 @@ namespace Android.Content
         public const string ConnectivityService = "connectivity";
 
         public object GetSystemService(string name) => name == ConnectivityService ? new Android.Net.ConnectivityManager() : null;
+        public Android.Content.Res.Resources Resources { get; } = new Android.Content.Res.Resources();
 
         /// <summary>Opens an activity of the app, or hands the intent to another app.</summary>
         public void StartActivity(Intent intent) => Device.Current.StartActivity(intent);
@@ -175,6 +176,14 @@ namespace Android.Content
         }
 
         public override string ToString() => $"{Action} {Data}" + (Type == null ? "" : $" ({Type})");
+    }
+}
+
+namespace Android.Content.Res
+{
+    public class Resources
+    {
+        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
     }
 }
 

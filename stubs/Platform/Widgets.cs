@@ -13,6 +13,11 @@ using DeviceStandIn;
 namespace Android.Util
 {
     public enum ComplexUnitType { Px, Dip, Sp }
+
+    public class DisplayMetrics
+    {
+        public int WidthPixels => DeviceStandIn.Device.Current.ScreenWidth;
+    }
 }
 
 namespace Android.Views
@@ -74,9 +79,19 @@ namespace Android.Views
         public bool Enabled { get; set; } = true;
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public TextAlignment TextAlignment { get; set; }
-        public int Width => LayoutParameters?.Width > 0 ? LayoutParameters.Width : Device.Current.ScreenWidth;
         internal Color? Background { get; private set; }
-        public event EventHandler Click;
+        EventHandler click;
+
+        /// <summary>Attaching a handler makes the view clickable, as SetOnClickListener does.</summary>
+        public event EventHandler Click
+        {
+            add
+            {
+                click += value;
+                Clickable = true;
+            }
+            remove => click -= value;
+        }
 
         public T FindViewById<T>(int id) where T : View => (T)Find(id);
         public void SetBackgroundColor(Color color) => Background = color;
@@ -87,7 +102,7 @@ namespace Android.Views
         public bool PerformClick()
         {
             if (Clickable)
-                Click?.Invoke(this, EventArgs.Empty);
+                click?.Invoke(this, EventArgs.Empty);
             return Clickable;
         }
 
