@@ -57,7 +57,7 @@ namespace Zalvitra
             ImageViewAsync Image;
 
             // New cells get their size, placeholder, padding and background once. Recycled cells
-            // keep these and only receive a new image request.
+            // keep these and only receive a new image request, or the placeholder below.
             if (convertView == null)
             {
                 Image = new ImageViewAsync(this.context);
