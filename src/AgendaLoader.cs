@@ -67,14 +67,14 @@ namespace Zalvitra
             }
             else
             {
-                System.Uri urlx = new System.Uri("https://event-files.example/pliki/agenda.pdf");
-                using HttpClient clientx = new HttpClient(new NativeMessageHandler());
-                clientx.BaseAddress = urlx;
+                System.Uri url = new System.Uri("https://event-files.example/pliki/agenda.pdf");
+                using HttpClient client = new HttpClient(new NativeMessageHandler());
+                client.BaseAddress = url;
 
                 byte[] fileBytes = new byte[] { };
                 try
                 {
-                    fileBytes = await clientx.GetByteArrayAsync(urlx);
+                    fileBytes = await client.GetByteArrayAsync(url);
                 }
                 catch (Exception)
                 {
@@ -151,14 +151,14 @@ namespace Zalvitra
 
         void ShowAgendaError(Context context, string title, string message)
         {
-            AlertDialog.Builder builder2 = new AlertDialog.Builder(context);
-            builder2.SetTitle(title);
-            builder2.SetMessage(message);
+            AlertDialog.Builder builder = new AlertDialog.Builder(context);
+            builder.SetTitle(title);
+            builder.SetMessage(message);
             // The dialog can only be closed with OK, whose handler does nothing beyond dismissing
             // it.
-            builder2.SetCancelable(false);
-            builder2.SetPositiveButton("OK", (sender, e) => { }); // no-op
-            builder2.Show();
+            builder.SetCancelable(false);
+            builder.SetPositiveButton("OK", (sender, e) => { }); // no-op
+            builder.Show();
         }
     }
 }
