@@ -79,8 +79,7 @@ namespace Zalvitra
             // Groups cached in the local database are tried first. The server is asked only when
             // the cache is empty.
             var db = new SponsorManager();
-            List<SponsorGroup> groups = await db.GetList();
-            this.SponsorsGroups = groups;
+            this.SponsorsGroups = await db.GetList();
 
             // A non-empty cache returns here without any request, so the shown list changes only
             // through the refresh button.
@@ -109,11 +108,10 @@ namespace Zalvitra
             {
                 try
                 {
-                    var dbs = new SponsorRepository();
+                    var repository = new SponsorRepository();
                     // LoadSponsors also stores the downloaded groups in the database, so the next
                     // start is served from the cache.
-                    List<SponsorGroup> groups2 = await dbs.LoadSponsors();
-                    this.SponsorsGroups = groups2;
+                    this.SponsorsGroups = await repository.LoadSponsors();
 
                     if (this.SponsorsGroups.Count > 0)
                     {
@@ -192,9 +190,9 @@ namespace Zalvitra
                 // Cell sizes come from the screen width, which is known before the first layout
                 // pass measures the views. For example, at width 1080: fullWidth 1020, main cell
                 // height 940, half width 510, half cell height 480.
-                var fullWidth = (this.Resources.DisplayMetrics.WidthPixels)- 60;
+                var fullWidth = this.Resources.DisplayMetrics.WidthPixels - 60;
                 var mainCellHeight = fullWidth - 80;
-                var halfWidth = ((this.Resources.DisplayMetrics.WidthPixels)- 60) / 2;
+                var halfWidth = (this.Resources.DisplayMetrics.WidthPixels - 60) / 2;
                 var halfHeight = halfWidth - 30;
 
                 var grid = new GridView(this);
@@ -202,29 +200,28 @@ namespace Zalvitra
                     AbsListView.LayoutParams.MatchParent,
                     AbsListView.LayoutParams.WrapContent);
 
-                GridView gridView_Sp = grid;
-                gridView_Sp.SetVerticalSpacing(space);
-                gridView_Sp.SetHorizontalSpacing(space);
-                gridView_Sp.SetGravity(GravityFlags.Center);
+                grid.SetVerticalSpacing(space);
+                grid.SetHorizontalSpacing(space);
+                grid.SetGravity(GravityFlags.Center);
 
-                // Type 1 groups get one full-width logo per row. Any other type gets two per row.
-                if (group.Type == 1)
+                // Main sponsors get one full-width logo per row. Any other type gets two per row.
+                if (group.Type == SponsorGroup.MAIN_SPONSORS)
                 {
                     width = fullWidth;
                     cellHeight = mainCellHeight;
 
-                    gridView_Sp.SetNumColumns(1);
+                    grid.SetNumColumns(1);
                     // The height is set to fit every row at once. For example, 3 sponsors at cell
                     // height 940 with spacing 15 give 3 × 955 = 2865.
-                    gridView_Sp.LayoutParameters.Height = group.Sponsors.Count * (cellHeight + space);
+                    grid.LayoutParameters.Height = group.Sponsors.Count * (cellHeight + space);
 
-                    var adapter_0 = new PartnerListAdapter(this, group.Sponsors, width, cellHeight);
-                    gridView_Sp.Adapter = adapter_0;
-                    adapter_0.NotifyDataSetChanged();
+                    var adapter = new PartnerListAdapter(this, group.Sponsors, width, cellHeight);
+                    grid.Adapter = adapter;
+                    adapter.NotifyDataSetChanged();
                 }
                 else
                 {
-                    gridView_Sp.SetNumColumns(2);
+                    grid.SetNumColumns(2);
                     width = halfWidth;
                     cellHeight = halfHeight;
 
@@ -238,9 +235,9 @@ namespace Zalvitra
                         height += cellHeight + space;
                     }
 
-                    gridView_Sp.LayoutParameters.Height = height;
+                    grid.LayoutParameters.Height = height;
                     var adapter = new PartnerListAdapter(this, group.Sponsors, width, cellHeight);
-                    gridView_Sp.Adapter = adapter;
+                    grid.Adapter = adapter;
                     adapter.NotifyDataSetChanged();
                 }
 
@@ -298,16 +295,14 @@ namespace Zalvitra
             {
                 try
                 {
-                    var db = new SponsorRepository();
-                    List<SponsorGroup> groups = await db.LoadSponsors();
-                    this.SponsorsGroups = groups;
+                    var repository = new SponsorRepository();
+                    this.SponsorsGroups = await repository.LoadSponsors();
 
                     // Old logos are removed only when the new list is non-empty. An empty result
                     // leaves the previous logos on screen and shows no toast.
                     if (this.SponsorsGroups.Count > 0)
                     {
-                       var parent = (LinearLayout)this.partnersLogoContainer;
-                       parent.RemoveAllViews();
+                       this.partnersLogoContainer.RemoveAllViews();
                        this.SetupUI();
                        Toast.MakeText(this, "Lista została pomyślnie zaktualizowana.", ToastLength.Long).Show();
                     }
