@@ -108,9 +108,8 @@ namespace Zalvitra
             {
                 try
                 {
-                    var db = new PanelRepository();
-                    List<Panel> panels = await db.GetPanelSelect();
-                    this.availablePanels = panels;
+                    var repository = new PanelRepository();
+                    this.availablePanels = await repository.GetPanelSelect();
                 }
                 catch (Exception)
                 {
@@ -238,9 +237,9 @@ namespace Zalvitra
             {
                 try
                 {
-                    var db = new PanelRepository();
+                    var repository = new PanelRepository();
                     // panelId holds whatever the spinner last reported.
-                    await db.PostPanelQuestion(this.questionField.Text, this.panelId);
+                    await repository.PostPanelQuestion(this.questionField.Text, this.panelId);
 
                     this.confirmationText.Visibility = ViewStates.Visible;
                     this.ShowAlert("Pytanie zostało wysłane.", "Dziękujemy");
