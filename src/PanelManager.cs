@@ -55,11 +55,11 @@ namespace Zalvitra
 
 			// Each SpeakerPanel link row gives one panel lookup, so the list follows the link rows
 			// one for one.
-			var Panels = (await this.db.GetAllWithChildrenAsync<SpeakerPanel>(sp => sp.SpeakerId.Equals(speakerId), false));
+			var SpeakerPanels = await this.db.GetAllWithChildrenAsync<SpeakerPanel>(sp => sp.SpeakerId.Equals(speakerId), false);
 
-			foreach (var panel in Panels)
+			foreach (var speakerPanel in SpeakerPanels)
 			{
-				var panelResult = await this.db.GetAsync<Panel>(panel.PanelId);
+				var panelResult = await this.db.GetAsync<Panel>(speakerPanel.PanelId);
 				PanelsList.Add(panelResult);
 			}
 			return PanelsList;		
@@ -90,8 +90,8 @@ namespace Zalvitra
 
 			// Moderators are stored as Speaker rows, so ModeratorId is looked up in the Speaker
 			// table.
-			var ModeratorIds = (await this.db.GetAllWithChildrenAsync<ModeratorPanel>(sp => sp.PanelId.Equals(panelId), false))
-				.Select(sp => sp.ModeratorId)
+			var ModeratorIds = (await this.db.GetAllWithChildrenAsync<ModeratorPanel>(mp => mp.PanelId.Equals(panelId), false))
+				.Select(mp => mp.ModeratorId)
 				.Distinct()
 				.ToList();
 

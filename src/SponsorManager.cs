@@ -31,16 +31,16 @@ namespace Zalvitra
         public async Task<List<SponsorGroup>> GetList()
         {
             // Groups are read together with their sponsors, and null means no filter.
-            List<SponsorGroup> sponsors = await this.db.GetAllWithChildrenAsync<SponsorGroup>(null, true);
+            List<SponsorGroup> groups = await this.db.GetAllWithChildrenAsync<SponsorGroup>(null, true);
 
-            foreach (var group in sponsors)
+            foreach (var group in groups)
             {
                 // Each group's sponsors are sorted by Position here. OrderBy is stable, so equal
                 // Positions keep the order they were read in.
                 group.Sponsors = group.Sponsors.OrderBy(item => item.Position).ToList();
             }
 
-            return sponsors;
+            return groups;
         }
     }
 }
