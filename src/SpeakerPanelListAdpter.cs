@@ -41,7 +41,7 @@ namespace Zalvitra
 			{
 				// The colour is set only in moderator mode. A recycled holder never carries it
 				// into a speaker list, because one adapter never mixes the two modes.
-				vh.Titletitle.SetTextColor(BlockColors.ModeratorColor());
+				vh.TitleTitle.SetTextColor(BlockColors.ModeratorColor());
 			}
 
 			// For example, a 14:30 start on 5 May 2017 shows as "14:30, 05 May 2017". The month
@@ -100,7 +100,7 @@ namespace Zalvitra
 				get; set;
 			}
 
-			public TextView Titletitle
+			public TextView TitleTitle
 			{
 				get; set;
 			}
@@ -140,7 +140,7 @@ namespace Zalvitra
 			{
 				View = view;
 
-				this.Titletitle = view.FindViewById<TextView>(Resource.Id.title_title);
+				this.TitleTitle = view.FindViewById<TextView>(Resource.Id.title_title);
 				this.Title = view.FindViewById<TextView>(Resource.Id.title);
 				this.Date = view.FindViewById<TextView>(Resource.Id.date);
 				this.DateTitle = view.FindViewById<TextView>(Resource.Id.date_title);

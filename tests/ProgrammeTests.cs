@@ -152,7 +152,7 @@ namespace Zalvitra.Tests
                 var adapter = new SpeakerPanelListAdpter([panel], moderator);
                 var holder = (SpeakerPanelListAdpter.ViewHolder)adapter.OnCreateViewHolder(new LinearLayout(null), 0);
                 adapter.OnBindViewHolder(holder, 0);
-                foreach (var label in new[] { holder.Titletitle, holder.DateTitle, holder.RoomTitle, holder.LanguageTitle })
+                foreach (var label in new[] { holder.TitleTitle, holder.DateTitle, holder.RoomTitle, holder.LanguageTitle })
                     Assert.Equal(moderator, label.Describe().Contains("color=" + BlockColors.ModeratorColor()));
             }
         }
