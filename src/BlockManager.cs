@@ -17,8 +17,7 @@ namespace Zalvitra
         /// </summary>
         public async Task<List<Block>> GetList()
         {
-            List<Block> result = await db.Table<Block>().OrderBy(item => item.ColorCode).ToListAsync();
-            return result;
+            return await db.Table<Block>().OrderBy(item => item.ColorCode).ToListAsync();
         }
 
         public async Task<List<int>> GetBlocksIds()
@@ -30,8 +29,7 @@ namespace Zalvitra
 
         public async Task<Block> GetSingleBlock(int id)
         {
-            Block result = await db.GetAsync<Block>(id);
-            return result;
+            return await db.GetAsync<Block>(id);
         }
 
         /// <summary>

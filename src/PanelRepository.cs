@@ -16,7 +16,7 @@ namespace Zalvitra
     public class PanelRepository : BaseRepository
     {
         /// <summary>
-        /// This method gets the available Penales from API.
+        /// This method gets the available Panels from API.
         /// </summary>
         /// <returns>List of available Panels.</returns>
         public async Task<List<Panel>> GetPanelSelect()
@@ -81,10 +81,9 @@ namespace Zalvitra
                     });
 
                     var response = await httpClient.PostAsync(url, changeRequest, cancellation.Token);
-                    var json = await response.Content.ReadAsStringAsync();
 
                     // The raw response body is returned unparsed.
-                    return json;
+                    return await response.Content.ReadAsStringAsync();
                 }
                 catch (OperationCanceledException e)
                 {

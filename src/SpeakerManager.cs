@@ -15,8 +15,7 @@ namespace Zalvitra
         public async Task<Speaker> GetSpeaker(int speakerId)
         {
             // Loads a single speaker with children, without following their relations further.
-            var result = await db.GetWithChildrenAsync<Speaker>(speakerId,false);
-            return result;
+            return await db.GetWithChildrenAsync<Speaker>(speakerId,false);
         }
 
         public async Task<List<Speaker>> GetSpeakers()
