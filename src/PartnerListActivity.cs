@@ -192,7 +192,7 @@ namespace Zalvitra
                 // height 940, half width 510, half cell height 480.
                 var fullWidth = this.Resources.DisplayMetrics.WidthPixels - 60;
                 var mainCellHeight = fullWidth - 80;
-                var halfWidth = (this.Resources.DisplayMetrics.WidthPixels - 60) / 2;
+                var halfWidth = fullWidth / 2;
                 var halfHeight = halfWidth - 30;
 
                 var grid = new GridView(this);
